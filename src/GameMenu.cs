@@ -423,6 +423,7 @@ public class GameMenu : MonoBehaviour
     {
         Congratulation.gameObject.SetActive(false);
         TurnOnPanel(5);
+        Time.timeScale = 1;
         AdmobAd.Instance().ShowInterstitialAd();
         Application.LoadLevel(0);
     }
