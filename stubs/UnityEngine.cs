@@ -127,7 +127,11 @@ public class Transform : Component
     public Transform parent;
 }
 
-public class MonoBehaviour : Component
+public class Behaviour : Component
+{
+}
+
+public class MonoBehaviour : Behaviour
 {
     public void StartCoroutine(IEnumerator routine) => Engine.Resume(new Engine.Routine { owner = this, body = routine });
 }
@@ -139,12 +143,12 @@ public class WaitForSeconds
     public WaitForSeconds(float seconds) => this.seconds = seconds;
 }
 
-public class Camera : Component
+public class Camera : Behaviour
 {
     public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
 }
 
-public class AudioSource : Component
+public class AudioSource : Behaviour
 {
     public bool mute;
 }
@@ -154,7 +158,7 @@ public static class AudioListener
     public static float volume = 1;
 }
 
-public class Collider2D : Component
+public class Collider2D : Behaviour
 {
 }
 
