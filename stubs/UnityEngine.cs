@@ -133,7 +133,11 @@ public class Behaviour : Component
 
 public class MonoBehaviour : Behaviour
 {
-    public void StartCoroutine(IEnumerator routine) => Engine.Resume(new Engine.Routine { owner = this, body = routine });
+    public void StartCoroutine(IEnumerator routine)
+    {
+        Engine.routines.Add(new Engine.Routine { owner = this, body = routine });
+        Engine.Resume(Engine.routines[^1]);
+    }
 }
 
 public class WaitForSeconds
@@ -253,8 +257,6 @@ public static class Engine
 
     internal static void Resume(Routine routine)
     {
-        if (!routines.Contains(routine))
-            routines.Add(routine);
         if (routine.body.MoveNext())
             routine.wait = (routine.body.Current as WaitForSeconds)?.seconds ?? 0;
         else
