@@ -120,7 +120,8 @@ public static class Host
         MethodInfo tap = menu.GetType().GetMethod(words[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
         if (words[0] == "wait")
         {
-            for (int i = 0; i < Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 50); i++)
+            double frames = Math.Round(float.Parse(words[1], CultureInfo.InvariantCulture) * 50);
+            for (int i = 0; i < frames; i++)
                 Engine.Frame();
         }
         else if (words[0] == "touch")

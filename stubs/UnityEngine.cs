@@ -208,6 +208,7 @@ public static class Application
     {
         Engine.objects.Clear();
         Engine.routines.Clear();
+        Engine.started.Clear();
         scenes[index].build();
     }
 
@@ -219,7 +220,7 @@ public static class Engine
     internal const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     internal static List<GameObject> objects = new List<GameObject>();
     internal static List<Routine> routines = new List<Routine>();
-    private static HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+    internal static HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 
     internal class Routine
     {
