@@ -89,6 +89,7 @@ public class GameMenu : MonoBehaviour
 
         isOnceFinish = false;
         BodyTrigger.finish = false;
+        Motorcycle_Controller.crash = Motorcycle_Controller.crashed = false;
         elapsedTime = 0;
         Motorcycle_Controller.score = 0;
         // A respawn before any checkpoint is reached returns the bike to the level start.
@@ -276,11 +277,12 @@ public class GameMenu : MonoBehaviour
             {
 				CheckVideoAdsAvailable();
 
-                // Finishing a level always raises the stored unlock count by one, even when the
-                // level was already finished before.
+                // Finishing the last unlocked level raises the stored unlock count by one; finishing
+                // a level that was already finished before leaves it.
                 int unlocklevel = PlayerPrefs.GetInt("Unlocklevel", 1);
 
-                unlocklevel++;
+                if (unlocklevel <= currentlevel + 1)
+                    unlocklevel++;
                 PlayerPrefs.SetInt("Unlocklevel", unlocklevel);
 
                 int timeStars = 1;
@@ -414,6 +416,7 @@ public class GameMenu : MonoBehaviour
         addMoney(sumscoretemp);
         TurnOnPanel(5);
         Time.timeScale = 1;
+        SetAudioOnOff();
         TurnOnPanel(5);
         AdmobAd.Instance ().ShowInterstitialAd ();
         Application.LoadLevel(0);
@@ -424,6 +427,7 @@ public class GameMenu : MonoBehaviour
         Congratulation.gameObject.SetActive(false);
         TurnOnPanel(5);
         Time.timeScale = 1;
+        SetAudioOnOff();
         AdmobAd.Instance().ShowInterstitialAd();
         Application.LoadLevel(0);
     }
@@ -438,6 +442,7 @@ public class GameMenu : MonoBehaviour
     public void NextLevel()
     {
         addMoney(sumscoretemp);
+        sumscoretemp = 0;
 
         currentlevel++;
         // After the last level (index 11) the congratulation screen is shown instead of loading
@@ -457,7 +462,7 @@ public class GameMenu : MonoBehaviour
 
             PlayerPrefs.SetInt("CurrentLevel", currentlevel);
             // Start is called again to set up the next level in this scene without reloading it.
-            // sumscoretemp keeps its old value until the next finish.
+            // sumscoretemp was paid and cleared above, so a Restart or Menu there does not pay it again.
             Start();
         }
     }

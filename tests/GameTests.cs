@@ -115,6 +115,8 @@ public class GameTests
         Assert.Null(GameObject.FindGameObjectWithTag("CheckpointNormal"));
         Run("ButtonThrottle true", "wait 1");
         Assert.True(Bike().x > 5);
+        Run("touch Ground", "wait 1", "TurnOnPauseMenu", "ButtonRestart", "ButtonThrottle true", "wait 1", "touch Ground", "wait 3.1");
+        Assert.Equal(new Vector3(0, 0, 0), Bike());
     }
 
     [Fact]
@@ -157,7 +159,8 @@ public class GameTests
     [InlineData("ButtonMenu", "MainMenu")]
     public void RestartAndMenuPayTheSumAndLoadTheirScene(string button, string scene)
     {
-        Assert.Equal(scene, Run("SelectLevel 0", "touch Finish", "wait 3.1", button)["scene"]);
+        Dictionary<string, string> screen = Run("SelectLevel 0", "touch Finish", "wait 3.1", button);
+        Assert.Equal(scene + " 1", screen["scene"] + " " + screen["volume"]);
         Assert.Equal(2000, PlayerPrefs.GetInt("MyMoney", 0));
         Assert.Equal(1, Time.timeScale);
     }
@@ -169,9 +172,12 @@ public class GameTests
         Assert.Equal("Level 2 | Easy", screen["levelText"]);
         Assert.StartsWith("00:01", screen["timeText"]);
         Assert.Equal(new Vector3(0, 100, 0), Bike());
+        Run("TurnOnPauseMenu", "ButtonMenu", "SelectLevel 0", "touch Finish", "wait 3.1");
         Assert.Equal(2000, PlayerPrefs.GetInt("MyMoney", 0));
+        Assert.Equal(2, PlayerPrefs.GetInt("Unlocklevel", 1));
         Assert.Equal("Congratulation", Run("ButtonMenu", "SelectLevel 11", "touch Finish", "wait 3.1", "NextLevel")["panels"]);
-        Assert.Equal("MainMenu", Run("TapToContinue")["scene"]);
+        screen = Run("TapToContinue");
+        Assert.Equal("MainMenu 1", screen["scene"] + " " + screen["volume"]);
         Assert.StartsWith("00:01", Run("SelectLevel 0", "wait 1")["timeText"]);
     }
 
