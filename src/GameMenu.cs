@@ -62,14 +62,14 @@ public class GameMenu : MonoBehaviour
         input = PlayerPrefs.GetInt("InputControl", 0);
 
 
-        string tempLevel = string.Empty;
+        string difficultyName = string.Empty;
         if(difficulty == 0)
-            tempLevel = "Easy";
+            difficultyName = "Easy";
         else if(difficulty == 1)
-            tempLevel = "Medium";
+            difficultyName = "Medium";
         else
-            tempLevel = "Hard";
-        levelText.text = "Level " + (currentlevel+1).ToString() + "\n" + tempLevel;
+            difficultyName = "Hard";
+        levelText.text = "Level " + (currentlevel+1).ToString() + "\n" + difficultyName;
 
         Target = Instantiate(Players[currentmotor], startPositions[currentlevel].transform.position, Quaternion.identity) as GameObject;
         motorControlScript = Target.GetComponent<Motorcycle_Controller>();
@@ -126,11 +126,11 @@ public class GameMenu : MonoBehaviour
     /// 0 hides the normal-speed checkpoints, 1 hides the hard-speed ones, and 2 hides both. Only
     /// objects that are active now are found by tag.
     /// </summary>
-    void SetDifficulty(int temp)
+    void SetDifficulty(int difficultyLevel)
     {
         GameObject[] checkPointHardSpeeds = GameObject.FindGameObjectsWithTag("CheckpointHard");
         GameObject[] checkPointNormalSpeeds = GameObject.FindGameObjectsWithTag("CheckpointNormal");
-        switch(temp)
+        switch(difficultyLevel)
         {
             case 0:
             {
@@ -287,16 +287,16 @@ public class GameMenu : MonoBehaviour
 
                 int timeStars = 1;
                 
-                int damageStars = 1;
+                int difficultyStars = 1;
                 switch(difficulty){
                 case 2:
-                    damageStars = 9;
+                    difficultyStars = 9;
                     break;
                 case 1:
-                    damageStars = 4;
+                    difficultyStars = 4;
                     break;
                 default:
-                    damageStars = 1;
+                    difficultyStars = 1;
                     break;
                 }
 
@@ -329,7 +329,7 @@ public class GameMenu : MonoBehaviour
  
                 // Each time star and each difficulty star is worth 500. Hard with three time stars
                 // and a run score of 200 gives 200 + 1500 + 4500 = 6200.
-                sumscoretemp = Motorcycle_Controller.score + timeStars*500 + damageStars*500;
+                sumscoretemp = Motorcycle_Controller.score + timeStars*500 + difficultyStars*500;
                 FinishsumScoreText.text = sumscoretemp.ToString();
 				FinishstarsDetailsText.text = "Get 2 Stars: Be faster than " + (leveltimes[currentlevel]+40).ToString() + " sec" +
 					"\nGet 3 Stars: Be faster than " + (leveltimes[currentlevel]+20).ToString() + " sec";
@@ -533,8 +533,8 @@ public class GameMenu : MonoBehaviour
 
     public void SetMusicOnOff()
     {
-        int audioActive = PlayerPrefs.GetInt("MusicActive",0);
-        if(audioActive == 0)
+        int musicActive = PlayerPrefs.GetInt("MusicActive",0);
+        if(musicActive == 0)
             Camera.main.GetComponent<AudioSource>().mute = false;
         else
             Camera.main.GetComponent<AudioSource>().mute = true;
