@@ -177,7 +177,7 @@ public class GameMenu : MonoBehaviour
             
 			for (int i = 0; i < go.Length; i++)
 			{
-				Vector3 pos = new Vector3(go[i].gameObject.transform.position.x, go[i].gameObject.transform.position.y+1, go[i].gameObject.transform.position.z);
+				Vector3 pos = new Vector3(go[i].transform.position.x, go[i].transform.position.y+1, go[i].transform.position.z);
 				Instantiate(FireFinish, pos, Quaternion.identity);
 			}
 			// The 3 second delay lets the finish fire effects play before FireWaitTime freezes
@@ -195,7 +195,7 @@ public class GameMenu : MonoBehaviour
 		{
 			GameObject teleport = GameObject.FindGameObjectWithTag("TeleportOut");
 			// The bike is rebuilt 3 units below the exit marker, on the z = 0 plane.
-			Vector3 newpos = new Vector3(teleport.transform.position.x, teleport.transform.position.y + -3, 0);
+			Vector3 newpos = new Vector3(teleport.transform.position.x, teleport.transform.position.y - 3, 0);
 			Destroy(Target);
 			Target = Instantiate(Players[currentmotor], newpos, Quaternion.identity) as GameObject;
             motorControlScript = Target.GetComponent<Motorcycle_Controller>();
@@ -222,8 +222,7 @@ public class GameMenu : MonoBehaviour
 		System.TimeSpan t = System.TimeSpan.FromSeconds( seconds );
 		// This shows minutes:seconds:hundredths. Whole hours are dropped, so 3725.5 s is shown as
 		// 02:05:50.
-		string answer = string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds/10);
-		return answer;
+		return string.Format("{0:D2}:{1:D2}:{2:D2}", t.Minutes, t.Seconds, t.Milliseconds/10);
 	}
 
 
